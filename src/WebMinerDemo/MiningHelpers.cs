@@ -32,7 +32,8 @@ namespace WebMinerDemo
             {
                 using (WebClient newWebClient = new WebClient())
                 {
-                    return Image.FromStream(new MemoryStream(newWebClient.DownloadData(imageAddress)));
+                    return Image.FromStream(
+                        new MemoryStream(newWebClient.DownloadData(imageAddress)));
                 }
             }
             catch (Exception)
@@ -41,8 +42,8 @@ namespace WebMinerDemo
             }
         }
         /// <summary>
-        /// Fetches /robots.txt from the host of siteRoot and tells whether it holds at least one rule
-        /// line. False when siteRoot is no absolute address or robots.txt cannot be fetched.
+        /// Fetches /robots.txt from the host of siteRoot and tells whether it holds at least one
+        /// rule line. False when siteRoot is no absolute address or robots.txt cannot be fetched.
         /// </summary>
         public static bool HasRobotRules(string siteRoot)
         {
