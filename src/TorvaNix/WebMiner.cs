@@ -241,7 +241,7 @@ namespace TorvaNix
                                     break;
 
                                 Match match = lookForAgainst.Match(_pageToMine[i + j]);
-                                args = new LookAroundInteratedEventArgs(i);
+                                args = new LookAroundInteratedEventArgs(i + j);
                                 OnLookAroundIterated(args);
 
                                 if (match.Success)
@@ -286,9 +286,9 @@ namespace TorvaNix
                             }
                             for (int j = i; j >= i - _lookAroundParams.LookAroundRadius; j--)
                             {
-                                // Ends the upward walk at index 0, so an anchor near the top never
-                                // produces a negative index.
-                                if (j == 0)
+                                // Ends the upward walk after index 0, so an anchor near the top
+                                // never produces a negative index.
+                                if (j < 0)
                                     break;
 
                                 Match match = lookForAgainst.Match(_pageToMine[j]);
@@ -335,7 +335,7 @@ namespace TorvaNix
                                     break;
 
                                 Match match = lookForAgainst.Match(_pageToMine[i + j]);
-                                args = new LookAroundInteratedEventArgs(i);
+                                args = new LookAroundInteratedEventArgs(i + j);
                                 OnLookAroundIterated(args);
 
                                 if (match.Success)
@@ -380,7 +380,7 @@ namespace TorvaNix
                             }
                             for (int j = i; j >= i - _lookAroundParams.LookAroundRadius; j--)
                             {
-                                if (j == 0)
+                                if (j < 0)
                                     break;
 
                                 Match match = lookForAgainst.Match(_pageToMine[j]);
@@ -479,7 +479,7 @@ namespace TorvaNix
                             }
                             for (int j = i; j >= i - _lookAroundParams.LookAroundRadius; j--)
                             {
-                                if (j == 0)
+                                if (j < 0)
                                     break;
 
                                 Match match = lookForAgainst.Match(_pageToMine[j]);
