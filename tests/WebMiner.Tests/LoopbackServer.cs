@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 
-namespace WebMiner.Tests
+namespace TorvaNix.Tests
 {
     /// <summary>
     /// Serves the given files by path from 127.0.0.1 at a free port; any other path gets 404.

@@ -6,7 +6,7 @@ using System.Text;
 using WebMinerDemo;
 using Xunit;
 
-namespace WebMiner.Tests
+namespace TorvaNix.Tests
 {
     public class MiningHelpersTests
     {
