@@ -36,8 +36,13 @@ namespace WebMinerDemo
                         new MemoryStream(newWebClient.DownloadData(imageAddress)));
                 }
             }
-            catch (Exception)
+            catch (WebException)
             {
+                return null;
+            }
+            catch (ArgumentException)
+            {
+                // An empty address, or bytes that are no image.
                 return null;
             }
         }
