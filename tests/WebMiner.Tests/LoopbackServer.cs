@@ -16,25 +16,17 @@ namespace TorvaNix.Tests
         public LoopbackServer(Dictionary<string, byte[]> files)
         {
             _files = files;
-            Root = "http://127.0.0.1:" + FreePort() + "/";
+            // A port that the system gives and that is free again once the probe stops.
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
             _listener.Prefixes.Add(Root);
             _listener.Start();
             _listener.BeginGetContext(Serve, null);
         }
 
         public string Root { get; private set; }
-
-        /// <summary>
-        /// A loopback port that nothing listens on once this returns.
-        /// </summary>
-        public static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         void Serve(IAsyncResult result)
         {
