@@ -88,9 +88,9 @@ namespace TorvaNix
                 str.Dispose();
 
                 _pageToMine = Lines.ToArray();
-                ((WebClient)sender).Dispose();
             }
 
+            ((WebClient)sender).Dispose();
             OnPageDownloadCompleted(e);
         }
         /// <summary>
