@@ -169,7 +169,10 @@ namespace WebMinerDemo
         {
             // Runs synchronously on the UI thread, so the window stops responding until the call
             // returns.
+            Image oldImage = picImage.Image;
             picImage.Image = MiningHelpers.DownloadImage(txtImageAdress.Text);
+            if (oldImage != null)
+                oldImage.Dispose();
         }
 
         private void btnCheck_Click(object sender, EventArgs e)
