@@ -18,7 +18,7 @@ namespace TorvaNix
         #endregion
         #region Consts
         /// <summary>
-        /// These are the same flags the parameterless LookAroundFor builds for itself.
+        /// These are the flags the parameterless LookAroundFor uses.
         /// CultureInvariant with IgnoreCase keeps case folding the same whatever the machine
         /// culture is.
         /// </summary>
@@ -408,8 +408,7 @@ namespace TorvaNix
         /// </summary>
         public string LookAroundFor()
         {
-            RegexOptions options = RegexOptions.Compiled | RegexOptions.CultureInvariant
-                | RegexOptions.IgnoreCase;
+            RegexOptions options = RecommendedOptions;
             Regex lookAroundAgainst = new Regex(_lookAroundParams.LookAroundPattern,
                 options);
             Regex lookForAgainst = new Regex(_lookAroundParams.LookForPattern,
